@@ -1,0 +1,25 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace BBAudioCore
+{
+    public class BBAudioUtils
+    {
+        unsafe static public void* ObjectToPointer(GCHandle handle)
+        {
+            return GCHandle.ToIntPtr(handle).ToPointer();
+        }
+
+        unsafe static public void* ObjectToPointer(Object obj)
+        {
+            return GCHandle.ToIntPtr(GCHandle.Alloc(obj)).ToPointer();
+        }
+
+        unsafe static public Object PointerToObject(void* ptr)
+        {
+            IntPtr ip = new IntPtr(ptr);
+            System.Runtime.InteropServices.GCHandle handle = GCHandle.FromIntPtr(ip);
+            return handle.Target;
+        }
+    }
+}
