@@ -3,6 +3,8 @@ using System.Runtime.InteropServices;
 
 namespace BBAudioCore
 {
+    public enum BBAudioNotifyKind { DeviceAdded, DeviceRemoved, DefaultDeviceChanged }
+
     public class BBAudioNotifyEventArgs : EventArgs
     {
         public BBAudioNotifyKind Kind { get; set; }
@@ -22,6 +24,12 @@ namespace BBAudioCore
         GCHandle selfHandle;
 
         public event EventHandler<BBAudioNotifyEventArgs> Notify;
+
+        unsafe public BBAudio()
+        {
+            selfHandle = GCHandle.Alloc(this);
+            audioNotificator = CPPMethods.Create(BBAudioUtils.ObjectToPointer(selfHandle));
+        }
 
         protected virtual void OnNotify(BBAudioNotifyEventArgs e)
         {

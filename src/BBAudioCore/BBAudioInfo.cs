@@ -2,6 +2,8 @@ using System;
 
 namespace BBAudioCore
 {
+    public enum BBAudioInfoType { Render, Capture }
+
     public class BBAudioMeterEventArgs : EventArgs
     {
         public Double Meter { get; set; }
@@ -54,6 +56,11 @@ namespace BBAudioCore
             :
             this(DeviceName, DeviceType, 0, 0)
         {
+        }
+
+        unsafe public BBAudioInfo(String DeviceName, BBAudioInfoType DeviceType, UInt32 MeterInterval, UInt32 LevelInterval)
+        {
+            ad = CPPMethods.Open(BBAudioUtils.ObjectToPointer(this), DeviceName, DeviceType, MeterInterval, LevelInterval);
         }
 
         unsafe void dtor()
