@@ -1,5 +1,4 @@
 #:project ../src/BBAudioCore/BBAudioCore.csproj
-// Plays the host's part on the stand-in audio devices.
 using AudioHost;
 using BBAudioCore;
 

@@ -15,7 +15,6 @@ namespace BBAudioCore
 
     unsafe struct TAudioNotificator
     {
-        public void* owner;
         public void* handler;
     }
 
@@ -25,7 +24,10 @@ namespace BBAudioCore
         {
             AudioEndpoint endpoint = AudioEndpoints.All.Find(e => e.Name == deviceName && e.Capture == (deviceType == BBAudioInfoType.Capture));
             if (endpoint == null)
+            {
+                FreeHandle(owner);
                 throw new ArgumentException("No audio device named " + deviceName);
+            }
 
             BBAudioInfo info = (BBAudioInfo) BBAudioUtils.PointerToObject(owner);
             TAudioDevice* ad = (TAudioDevice*) Marshal.AllocHGlobal(sizeof(TAudioDevice));
@@ -98,7 +100,6 @@ namespace BBAudioCore
             AudioEndpoints.Changed += handler;
 
             TAudioNotificator* an = (TAudioNotificator*) Marshal.AllocHGlobal(sizeof(TAudioNotificator));
-            an->owner = owner;
             an->handler = BBAudioUtils.ObjectToPointer(handler);
             return an;
         }

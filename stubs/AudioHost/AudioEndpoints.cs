@@ -15,7 +15,7 @@ namespace AudioHost
 
     public static class AudioEndpoints
     {
-        public static readonly List<AudioEndpoint> All = new List<AudioEndpoint>();
+        public static readonly List<AudioEndpoint> All = new();
 
         // 0 added, 1 removed, 2 made default (with the capture flag)
         public static event Action<int, String, bool?> Changed;

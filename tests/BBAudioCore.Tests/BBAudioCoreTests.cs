@@ -19,6 +19,12 @@ public class BBAudioCoreTests
         return e;
     }
 
+    class Missing() : BBAudioInfo("Nothing", BBAudioInfoType.Render)
+    {
+        public static bool Collected;
+        ~Missing() => Collected = true;
+    }
+
     static void WaitFor(Func<bool> condition) => Assert.True(SpinWait.SpinUntil(condition, 5000));
 
     [Fact]
@@ -49,10 +55,12 @@ public class BBAudioCoreTests
         }
         Assert.Equal(0.9, capture.Volume);
         Assert.Equal(0.2, render.Volume);
-        Assert.Throws<ArgumentException>(() => new BBAudioInfo("Nothing", BBAudioInfoType.Render));
+        Assert.Throws<ArgumentException>(() => new Missing());
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        Assert.True(Missing.Collected);
     }
 
-    // the one stopped stays silent while the other goes on
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
