@@ -17,9 +17,7 @@ namespace BBAudioCore
 
         unsafe static public Object PointerToObject(void* ptr)
         {
-            IntPtr ip = new IntPtr(ptr);
-            System.Runtime.InteropServices.GCHandle handle = GCHandle.FromIntPtr(ip);
-            return handle.Target;
+            return GCHandle.FromIntPtr(new IntPtr(ptr)).Target;
         }
     }
 }
