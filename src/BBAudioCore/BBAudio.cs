@@ -9,7 +9,7 @@ namespace BBAudioCore
     {
         public BBAudioNotifyKind Kind { get; set; }
         public string DeviceId { get; set; }
-        public Nullable<bool> CaptureDevice { get; set; }
+        public bool? CaptureDevice { get; set; }
 
         public override String ToString()
         {
@@ -45,7 +45,7 @@ namespace BBAudioCore
             BBAudioNotifyEventArgs args = new BBAudioNotifyEventArgs();
             args.Kind = kind;
             args.DeviceId = new string(deviceId);
-            args.CaptureDevice = (captureDevice != null) ? ((Nullable<bool>) Convert.ToBoolean(*captureDevice) ) : (Nullable<bool>) null;
+            args.CaptureDevice = captureDevice != null ? *captureDevice : null;
 
             OnNotify(args);
         }
