@@ -55,7 +55,7 @@ namespace BBAudioCore
             if (audioNotificator != null)
             {
                 CPPMethods.Free(audioNotificator);
-                CPPMethods.delete(audioNotificator, 32);
+                CPPMethods.Delete(audioNotificator, 32);
             }
 
             selfHandle.Free();

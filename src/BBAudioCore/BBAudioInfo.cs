@@ -68,7 +68,7 @@ namespace BBAudioCore
             if (ad != null)
             {
                 CPPMethods.Close(ad);
-                CPPMethods.delete(ad, 192);
+                CPPMethods.Delete(ad, 192);
             }
         }
 

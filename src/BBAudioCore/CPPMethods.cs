@@ -110,7 +110,7 @@ namespace BBAudioCore
             FreeHandle(an->handler);
         }
 
-        static public void delete(void* ptr, int size)
+        static public void Delete(void* ptr, int size)
         {
             Marshal.FreeHGlobal(new IntPtr(ptr));
         }
